@@ -1,0 +1,9 @@
+namespace Talnodex.Eta.Renderers.Button
+{
+    public class ButtonEx : Xamarin.Forms.Button
+    {
+        public ButtonEx() : base()
+        {
+        }
+    }
+}
