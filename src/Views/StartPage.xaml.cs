@@ -507,7 +507,7 @@ namespace Talnodex.Eta.Views
 
                 webClient.DownloadProgressChanged += (sender, args) => {
                     progressBar.MaxValue = args.TotalLength;
-                    progressBar.CurrentValue = args.DataArray.Length;
+                    progressBar.CurrentValue += args.DataArray.Length;
                 };
 
               webClient.DownloadFileCompleted += async (sender, args) => {
