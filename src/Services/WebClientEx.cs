@@ -19,7 +19,7 @@ namespace Talnodex.Eta.Services
     {
         private const int ChunkSize = 16 * 1024;
 
-        private static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromHours(1) };
+        private readonly HttpClient _client = new HttpClient { Timeout = TimeSpan.FromHours(1) };
 
         public event EventHandler<ProgressChangedEventArgs> UploadProgressChanged;
         public event EventHandler<ProgressCompletedEventArgs> UploadFileCompleted;
@@ -39,7 +39,7 @@ namespace Talnodex.Eta.Services
                     {
                         { new ProgressContent(file.Stream, progress), "file", file.FileName }
                     };
-                    var response = await Client.PostAsync(url, content);
+                    var response = await _client.PostAsync(url, content);
                     var body = await response.Content.ReadAsStringAsync();
                     completed.Result = System.Text.Encoding.UTF8.GetBytes(body);
                     if (response.IsSuccessStatusCode)
@@ -60,7 +60,7 @@ namespace Talnodex.Eta.Services
             var data = new MemoryStream();
             try
             {
-                using (var response = await Client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead))
+                using (var response = await _client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead))
                 {
                     response.EnsureSuccessStatusCode();
                     var total = response.Content.Headers.ContentLength ?? 0;

@@ -12,7 +12,7 @@ namespace Talnodex.Eta.Host
         private readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
         private int _running;
 
-        public Thread Thread { get; } = Thread.CurrentThread;
+        public Thread Thread { get; private set; }
 
         public event Action<Exception> Failed;
 
@@ -26,6 +26,22 @@ namespace Talnodex.Eta.Host
         public override void OperationCompleted() => Interlocked.Decrement(ref _running);
 
         public override SynchronizationContext CreateCopy() => this;
+
+        /// <summary>Runs the work on the calling thread, made the main thread for its time.</summary>
+        public T Run<T>(Func<T> work)
+        {
+            var previous = Current;
+            Thread = Thread.CurrentThread;
+            SetSynchronizationContext(this);
+            try
+            {
+                return work();
+            }
+            finally
+            {
+                SetSynchronizationContext(previous);
+            }
+        }
 
         /// <summary>Runs the next piece of work, waiting for it at most the given time.</summary>
         public bool RunOne(TimeSpan wait)

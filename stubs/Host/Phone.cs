@@ -47,7 +47,6 @@ namespace Talnodex.Eta.Host
             _dataFolder = Directory.CreateDirectory(dataFolder).FullName;
             RootFolder = new FileSystemFolder(Path.Combine(_dataFolder, "files"));
             _loop.Failed += e => Print("error: " + e);
-            SynchronizationContext.SetSynchronizationContext(_loop);
 
             Device.PlatformServices = this;
             Device.SetIdiom(TargetIdiom.Phone);
@@ -71,22 +70,22 @@ namespace Talnodex.Eta.Host
         public ManualResetEventSlim Closed { get; } = new ManualResetEventSlim();
 
         /// <summary>Starts the app and gives what the screen then shows.</summary>
-        public string Start()
+        public string Start() => _loop.Run(() =>
         {
             while (PopupNavigation.PopupStack.Count > 0)
                 PopupNavigation.PopAsync(false);
             App = new App();
-            EnablePlatform(App.MainPage);
-            App.DescendantAdded += (sender, e) => EnablePlatform(e.Element);
+            EnablePlatform(App.MainPage, true);
+            App.DescendantAdded += (sender, e) => EnablePlatform(e.Element, false);
             App.MainPage.SendAppearing();
             return Settle();
-        }
+        });
 
         /// <summary>
         /// Takes one line: the answer to the open question; or `N` to tap thing N, `N text` to type
         /// into entry N, `back` for the back button. Gives what happened and the screen after it.
         /// </summary>
-        public string Input(string line)
+        public string Input(string line) => _loop.Run(() =>
         {
             var question = _question;
             _question = null;
@@ -107,7 +106,7 @@ namespace Talnodex.Eta.Host
             else
                 Print("no such input");
             return Settle();
-        }
+        });
 
         /// <summary>Runs the app until it is idle or asks something, then shows the screen.</summary>
         private string Settle()
@@ -146,14 +145,15 @@ namespace Talnodex.Eta.Host
                 _output.AppendLine("> " + text);
         }
 
-        private void EnablePlatform(Element element)
+        private void EnablePlatform(Element element, bool withChildren)
         {
             if (element is VisualElement visual)
                 visual.IsPlatformEnabled = true;
             if (element is ExtendedProgressBar bar)
                 bar.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(bar.Title)) Print("progress: " + bar.Title); };
-            foreach (var child in ((IElementController)element).LogicalChildren)
-                EnablePlatform(child);
+            if (withChildren)
+                foreach (var child in ((IElementController)element).LogicalChildren)
+                    EnablePlatform(child, true);
         }
 
         // The platform services Xamarin.Forms calls.

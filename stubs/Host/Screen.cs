@@ -8,6 +8,7 @@ using Rg.Plugins.Popup.Pages;
 using Talnodex.Eta.Renderers.AdMob;
 using Talnodex.Eta.Renderers.ProgressBar;
 using Talnodex.Eta.Renderers.View;
+using Telerik.XamarinForms.Primitives;
 using Xamarin.Forms;
 
 namespace Talnodex.Eta.Host
@@ -76,6 +77,8 @@ namespace Talnodex.Eta.Host
         {
             if (element is VisualElement visual && !visual.IsVisible)
                 return;
+            if (element.Parent is RadSideDrawer drawer && element == drawer.DrawerContent)
+                _text.AppendLine("--- drawer ---");
             var tappable = element is Button || element is Entry || element is FloatingActionButtonView
                 || (element as Xamarin.Forms.View)?.GestureRecognizers.OfType<TapGestureRecognizer>().Any() == true;
             var text = Describe(element);
