@@ -41,7 +41,6 @@ namespace Talnodex.Eta.Services
                     };
                     var response = await _client.PostAsync(url, content);
                     var body = await response.Content.ReadAsStringAsync();
-                    completed.Result = System.Text.Encoding.UTF8.GetBytes(body);
                     if (response.IsSuccessStatusCode)
                         completed.UserState = JsonConvert.DeserializeObject<string>(body) ?? string.Empty;
                     else

@@ -61,7 +61,12 @@ namespace Talnodex.Eta.Host
             if (!File.Exists(idFile))
                 File.WriteAllText(idFile, Guid.NewGuid().ToString("N"));
             CrossDeviceInfo.Current.Id = File.ReadAllText(idFile);
-            CrossFilePicker.Current.AskPath = types => Ask($"pick a file ({string.Join(", ", types ?? new string[0])}): its path, or an empty line to cancel");
+            CrossFilePicker.Current.AskPath = types =>
+            {
+                var path = new TaskCompletionSource<string>();
+                Ask($"pick a file ({string.Join(", ", types ?? new string[0])}): its path, or an empty line to cancel", path.SetResult);
+                return path.Task;
+            };
         }
 
         public App App { get; private set; }
@@ -127,13 +132,6 @@ namespace Talnodex.Eta.Host
             }
         }
 
-        private Task<string> Ask(string text)
-        {
-            var answer = new TaskCompletionSource<string>();
-            _question = (text, answer.SetResult);
-            return answer.Task;
-        }
-
         private void Ask(string text, Action<string> answer)
         {
             _question = (text, answer);
@@ -174,7 +172,7 @@ namespace Talnodex.Eta.Host
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException();
         public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
         public void QuitApplication() => Close();
-        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(widthConstraint, heightConstraint));
+        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => throw new NotSupportedException();
         public IResourceDictionary GetSystemResources() => new ResourceDictionary();
 
         // Application.Properties, kept in the data folder.

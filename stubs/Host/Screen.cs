@@ -34,9 +34,6 @@ namespace Talnodex.Eta.Host
                 case FloatingActionButtonView fab:
                     fab.OnClicked();
                     break;
-                case Entry entry:
-                    entry.Focus();
-                    break;
                 case ViewCell cell:
                     var list = (ListView)cell.Parent;
                     list.NotifyRowTapped(((ITemplatedItemsView<Cell>)list).TemplatedItems.GetGlobalIndexOfItem(cell.BindingContext), null);

@@ -19,7 +19,6 @@ namespace Plugin.InAppBilling.Abstractions
 
     public class InAppBillingPurchase
     {
-        public string ProductId { get; set; }
     }
 
     public interface IInAppBillingVerifyPurchase
@@ -65,7 +64,7 @@ namespace Plugin.InAppBilling
                 return null;
             var verified = await verifyPurchase.VerifyPurchase(_signedData, _signature, productId);
             _signedData = _signature = null;
-            return verified ? new InAppBillingPurchase { ProductId = productId } : null;
+            return verified ? new InAppBillingPurchase() : null;
         }
     }
 }

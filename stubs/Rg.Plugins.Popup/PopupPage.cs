@@ -40,7 +40,6 @@ namespace Rg.Plugins.Popup.Services
         public static async Task PushAsync(PopupPage page, bool animate = true)
         {
             Stack.Add(page);
-            page.Parent = Application.Current;
             page.IsPlatformEnabled = true;
             page.SendAppearing();
             if (animate && page.Animation != null)
@@ -56,7 +55,6 @@ namespace Rg.Plugins.Popup.Services
                 await page.Animation.Disappearing(page.Content, page);
             Stack.Remove(page);
             page.SendDisappearing();
-            page.Parent = null;
         }
     }
 }
