@@ -99,8 +99,11 @@ namespace Talnodex.Eta.Host
                 question.Value.Answer(line);
             else if (line.Trim() == "back" && PopupNavigation.PopupStack.Count > 0)
                 PopupNavigation.PopAsync();
-            else if (line.Trim() == "back" && !App.MainPage.SendBackButtonPressed())
-                Close();
+            else if (line.Trim() == "back")
+            {
+                if (!App.MainPage.SendBackButtonPressed())
+                    Close();
+            }
             else if (tap.Success && _screen.Find(int.Parse(tap.Groups[1].Value)) is Element element)
             {
                 if (tap.Groups[2].Success && element is Entry entry)
