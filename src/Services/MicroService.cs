@@ -19,79 +19,79 @@ namespace Talnodex.Eta.Services
         }
         public async Task<string> ConvertFile(string fileName, string outputType)
         {
-            var uri = new Uri($"http://www.pdfservice.example/Micro/ConvertFile?fileName={Escape(fileName)}&outputType={Escape(outputType)}");
+            var uri = new Uri($"https://www.pdfservice.example/Micro/ConvertFile?fileName={Escape(fileName)}&outputType={Escape(outputType)}");
             return await GetApiResult<string>(uri).ConfigureAwait(false);
         }
 
         public async Task<string> CompressFile(string fileName)
         {
-            var uri = new Uri($"http://www.pdfservice.example/Micro/CompressPdf?fileName={Escape(fileName)}");
+            var uri = new Uri($"https://www.pdfservice.example/Micro/CompressPdf?fileName={Escape(fileName)}");
             return await GetApiResult<string>(uri).ConfigureAwait(false);
         }
 
         public async Task<CompressResult> CompressFileWithResult(string fileName)
         {
-            var uri = new Uri($"http://www.pdfservice.example/Micro/CompressPdfWithResult?fileName={Escape(fileName)}");
+            var uri = new Uri($"https://www.pdfservice.example/Micro/CompressPdfWithResult?fileName={Escape(fileName)}");
             return await GetApiResult<CompressResult>(uri).ConfigureAwait(false);
         }
 
         public async Task<string> FlattenFile(string fileName)
         {
-            var uri = new Uri($"http://www.pdfservice.example/Micro/FlattenPdf?fileName={Escape(fileName)}");
+            var uri = new Uri($"https://www.pdfservice.example/Micro/FlattenPdf?fileName={Escape(fileName)}");
             return await GetApiResult<string>(uri).ConfigureAwait(false);
         }
 
         public async Task<string> MergeFile(List<string> lsFiles)
         {
-            var uri = new Uri($"http://www.pdfservice.example/Micro/MergePdf?files={Escape(string.Join(";", lsFiles))}");
+            var uri = new Uri($"https://www.pdfservice.example/Micro/MergePdf?files={Escape(string.Join(";", lsFiles))}");
             return await GetApiResult<string>(uri).ConfigureAwait(false);
         }
 
         public async Task<string> FetchPages(string fileName, string pages)
         {
-            var uri = new Uri($"http://www.pdfservice.example/Micro/FetchPages?fileName={Escape(fileName)}&pages={Escape(pages)}");
+            var uri = new Uri($"https://www.pdfservice.example/Micro/FetchPages?fileName={Escape(fileName)}&pages={Escape(pages)}");
             return await GetApiResult<string>(uri).ConfigureAwait(false);
         }
 
         public async Task<string> DeletePages(string fileName, string pages)
         {
-            var uri = new Uri($"http://www.pdfservice.example/Micro/DeletePages?fileName={Escape(fileName)}&pages={Escape(pages)}");
+            var uri = new Uri($"https://www.pdfservice.example/Micro/DeletePages?fileName={Escape(fileName)}&pages={Escape(pages)}");
             return await GetApiResult<string>(uri).ConfigureAwait(false);
         }
 
         public async Task<string> RotatePages(string fileName, string pages, string degress)
         {
-            var uri = new Uri($"http://www.pdfservice.example/Micro/RotatePages?fileName={Escape(fileName)}&pages={Escape(pages)}&degress={Escape(degress)}");
+            var uri = new Uri($"https://www.pdfservice.example/Micro/RotatePages?fileName={Escape(fileName)}&pages={Escape(pages)}&degress={Escape(degress)}");
             return await GetApiResult<string>(uri).ConfigureAwait(false);
         }
 
         public async Task<string> ReorderPages(string fileName, string pages)
         {
-            var uri = new Uri($"http://www.pdfservice.example/Micro/ReorderPages?fileName={Escape(fileName)}&pages={Escape(pages)}");
+            var uri = new Uri($"https://www.pdfservice.example/Micro/ReorderPages?fileName={Escape(fileName)}&pages={Escape(pages)}");
             return await GetApiResult<string>(uri).ConfigureAwait(false);
         }
 
         public async Task<string> ExtractText(string fileName)
         {
-            var uri = new Uri($"http://www.pdfservice.example/Micro/ExtractText?fileName={Escape(fileName)}");
+            var uri = new Uri($"https://www.pdfservice.example/Micro/ExtractText?fileName={Escape(fileName)}");
             return await GetApiResult<string>(uri).ConfigureAwait(false);
         }
 
         public async Task<string> ExtractImage(string fileName)
         {
-            var uri = new Uri($"http://www.pdfservice.example/Micro/ExtractImage?fileName={Escape(fileName)}");
+            var uri = new Uri($"https://www.pdfservice.example/Micro/ExtractImage?fileName={Escape(fileName)}");
             return await GetApiResult<string>(uri).ConfigureAwait(false);
         }
 
         public async Task<string> EncryptPdf(string fileName, string userPassword, string ownerPassword)
         {
-            var uri = new Uri($"http://www.pdfservice.example/Micro/EncryptPdf?fileName={Escape(fileName)}&userPassword={Escape(userPassword)}&ownerPassword={Escape(ownerPassword)}");
+            var uri = new Uri($"https://www.pdfservice.example/Micro/EncryptPdf?fileName={Escape(fileName)}&userPassword={Escape(userPassword)}&ownerPassword={Escape(ownerPassword)}");
             return await GetApiResult<string>(uri).ConfigureAwait(false);
         }
 
         public async Task<string> DecryptPdf(string fileName, string userPassword, string ownerPassword)
         {
-            var uri = new Uri($"http://www.pdfservice.example/Micro/DecryptPdf?fileName={Escape(fileName)}&userPassword={Escape(userPassword)}&ownerPassword={Escape(ownerPassword)}");
+            var uri = new Uri($"https://www.pdfservice.example/Micro/DecryptPdf?fileName={Escape(fileName)}&userPassword={Escape(userPassword)}&ownerPassword={Escape(ownerPassword)}");
             return await GetApiResult<string>(uri).ConfigureAwait(false);
         }
 
@@ -104,7 +104,7 @@ namespace Talnodex.Eta.Services
             string item = "",
             bool status = false)
         {
-            var uri = new Uri($"http://www.pdfservice.example/Micro/InsertPurchase?platform={Escape(platform)}&" +
+            var uri = new Uri($"https://www.pdfservice.example/Micro/InsertPurchase?platform={Escape(platform)}&" +
                 $"deviceId={Escape(deviceId)}&" +
                 $"model={Escape(model)}&" +
                 $"version={Escape(version)}&" +
@@ -120,7 +120,7 @@ namespace Talnodex.Eta.Services
             string version = "",
             string appName = "")
         {
-            var uri = new Uri($"http://www.pdfservice.example/Micro/GetLastUsed?deviceId={Escape(deviceId)}&" +
+            var uri = new Uri($"https://www.pdfservice.example/Micro/GetLastUsed?deviceId={Escape(deviceId)}&" +
                 $"model={Escape(model)}&" +
                 $"version={Escape(version)}&" +
                 $"appName={Escape(appName)}");
@@ -132,7 +132,7 @@ namespace Talnodex.Eta.Services
             string version = "",
             string appName = "")
         {
-            var uri = new Uri($"http://www.pdfservice.example/Micro/MarkLastUsed?deviceId={Escape(deviceId)}&" +
+            var uri = new Uri($"https://www.pdfservice.example/Micro/MarkLastUsed?deviceId={Escape(deviceId)}&" +
                 $"model={Escape(model)}&" +
                 $"version={Escape(version)}&" +
                 $"appName={Escape(appName)}");
@@ -145,7 +145,7 @@ namespace Talnodex.Eta.Services
             string version = "",
             string appName = "")
         {
-            var uri = new Uri($"http://www.pdfservice.example/Micro/CanProcess?deviceId={Escape(deviceId)}&" +
+            var uri = new Uri($"https://www.pdfservice.example/Micro/CanProcess?deviceId={Escape(deviceId)}&" +
                 $"model={Escape(model)}&" +
                 $"version={Escape(version)}&" +
                 $"appName={Escape(appName)}");
@@ -163,7 +163,7 @@ namespace Talnodex.Eta.Services
             var result = default(T);
             try
             {
-                var response = await _client.GetAsync(uri).ConfigureAwait(false);
+                using var response = await _client.GetAsync(uri).ConfigureAwait(false);
 
                 if (response.IsSuccessStatusCode)
                 {

@@ -49,14 +49,11 @@ namespace Talnodex.Eta.ViewModels
         {
             IsBusy = true;
 
-            await Task.Run(() =>
-            {
-                var values = JsonConvert.DeserializeObject<List<FileItem>>(Settings.Items);
+            var values = await Task.Run(() => JsonConvert.DeserializeObject<List<FileItem>>(Settings.Items));
 
-                Items.ReplaceRange(values);
+            Items.ReplaceRange(values);
 
-                OnPropertyChanged("IsEmpty");
-            }); ;
+            OnPropertyChanged("IsEmpty");
 
             IsBusy = false;
         }

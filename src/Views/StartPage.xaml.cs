@@ -448,7 +448,7 @@ namespace Talnodex.Eta.Views
 
                 var device = DependencyService.Get<IDevice>();
 
-                var fileUrl = $"http://www.converter.example/Micro/UploadFile?platform={CrossDeviceInfo.Current.Platform}&deviceId={CrossDeviceInfo.Current.Id}&model={CrossDeviceInfo.Current.Model}&version={CrossDeviceInfo.Current.Version}&appName={device.PackageName}&appVersion={device.VersionCode}&isPurchased={Settings.IsProVersion}";
+                var fileUrl = $"https://www.converter.example/Micro/UploadFile?platform={CrossDeviceInfo.Current.Platform}&deviceId={CrossDeviceInfo.Current.Id}&model={CrossDeviceInfo.Current.Model}&version={CrossDeviceInfo.Current.Version}&appName={device.PackageName}&appVersion={device.VersionCode}&isPurchased={Settings.IsProVersion}";
                 
                 await webClient.UploadFile(new[] {CurrentFile.Input[index]}, fileUrl);
             }
@@ -558,7 +558,7 @@ namespace Talnodex.Eta.Views
                     }
                 };
 
-                await webClient.DownloadFile($"http://www.converter.example/Micro/DownloadFile?fileName={convertedFileName}");
+                await webClient.DownloadFile($"https://www.converter.example/Micro/DownloadFile?fileName={Uri.EscapeDataString(convertedFileName)}");
             }
             catch (Exception)
             {

@@ -8,6 +8,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using Plugin.InAppBilling;
 using Talnodex.Eta.Host;
+using Xamarin.Forms;
 using UglyToad.PdfPig.Content;
 using UglyToad.PdfPig.Core;
 using UglyToad.PdfPig.Fonts.Standard14Fonts;
@@ -35,7 +36,8 @@ namespace Talnodex.Eta.Tests
             _report = MakePdf("report.pdf", new[] { "Quarterly sales report", "North 120 South 95" }, new[] { "Page two total 215" });
             StartServer("http://127.0.0.1:0");
             _port = new Uri(_server.Urls.First()).Port;
-            HttpClient.DefaultProxy = new WebProxy($"http://127.0.0.1:{_port}");
+            // Only https reaches the stand-in: the app sends nothing in the clear.
+            HttpClient.DefaultProxy = new WebProxy($"http://127.0.0.1:{_port}") { BypassList = new[] { "^http:" } };
         }
 
         public void Dispose()
@@ -103,6 +105,8 @@ namespace Talnodex.Eta.Tests
         public void Convert_ListsTheXlsxHoldingThePdfsWords()
         {
             Start();
+            var offMainThread = false;
+            ((ViewModels.MainViewModel)((NavigationPage)_phone.App.MainPage).CurrentPage.BindingContext).Items.CollectionChanged += (sender, e) => offMainThread |= Device.IsInvokeRequired;
             Assert.Contains("? pick a file", Do("5"));
             var screen = Do(_report);
 
@@ -115,6 +119,7 @@ namespace Talnodex.Eta.Tests
                 Assert.Equal(new[] { "North", "120", "South", "95" }, workbook.Worksheet(1).Row(2).CellsUsed().Select(c => c.GetString()));
                 Assert.Equal("Page two total 215", string.Join(" ", workbook.Worksheet(2).CellsUsed().Select(c => c.GetString())));
             }
+            Assert.False(offMainThread);
         }
 
         [Fact]
