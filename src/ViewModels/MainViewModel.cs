@@ -10,7 +10,7 @@ using Talnodex.Eta.Helpers;
 
 namespace Talnodex.Eta.ViewModels
 {
-    public class MainViewModel : AlphaViewModel
+    public class MainViewModel : MicroServiceViewModel
     {
         private bool _isProcessing;
         public ObservableRangeCollection<FileItem> Items { get; } = new ObservableRangeCollection<FileItem>();

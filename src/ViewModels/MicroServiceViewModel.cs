@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 namespace Talnodex.Eta.ViewModels
 {
-    public class AlphaViewModel : BaseNavigationViewModel
+    public class MicroServiceViewModel : BaseNavigationViewModel
     {
         /// <summary>
         /// Convert file to different format
