@@ -193,8 +193,8 @@ namespace Talnodex.Eta.Views
         {
             try 
             {
-                var isOkDownNow = await DisplayAlert("Clear all", "Are you sure you want to delete all converted files?", "Yes", "No");
-                if (!isOkDownNow) return;
+                var isConfirmed = await DisplayAlert("Clear all", "Are you sure you want to delete all converted files?", "Yes", "No");
+                if (!isConfirmed) return;
 
                 var allFiles = await DependencyService.Get<IFileService>().RootFolder.GetFilesAsync();
                 foreach (var file in allFiles) {
@@ -268,9 +268,9 @@ namespace Talnodex.Eta.Views
                 return;
             }
             
-            var lsFiles = new[] { "application/pdf" };
+            var allowedTypes = new[] { "application/pdf" };
             
-            var pickedFile = await CrossFilePicker.Current.PickFile(lsFiles);
+            var pickedFile = await CrossFilePicker.Current.PickFile(allowedTypes);
             if (pickedFile == null)
                 return;
 
