@@ -2,7 +2,6 @@ using Talnodex.Eta.Helpers;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
@@ -159,7 +158,6 @@ namespace Talnodex.Eta.Services
 
         private async Task<T> GetApiResult<T>(Uri uri)
         {
-            var sw = Stopwatch.StartNew();
             var result = default(T);
             try
             {
@@ -167,13 +165,8 @@ namespace Talnodex.Eta.Services
 
                 if (response.IsSuccessStatusCode)
                 {
-                    var fetch = sw.ElapsedMilliseconds;
-                    sw.Restart();
                     var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-                    var read = sw.ElapsedMilliseconds;
-                    sw.Restart();
                     result = JsonConvert.DeserializeObject<T>(content);
-                    var convert = sw.ElapsedMilliseconds;
                 }
             }
             catch (Exception)
