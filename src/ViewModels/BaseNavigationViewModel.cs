@@ -1,7 +1,3 @@
-using MvvmHelpers;
-using System;
-using System.Collections.Generic;
-
 namespace Talnodex.Eta.ViewModels
 {
     using Talnodex.Eta.Services;
